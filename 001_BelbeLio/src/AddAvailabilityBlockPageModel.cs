@@ -5,7 +5,6 @@ using FreshMvvm;
 using Microsoft.AppCenter.Crashes;
 using BelbeLio.Helpers;
 using BelbeLio.Models;
-using BelbeLio.Pages;
 using BelbeLio.Services;
 using Xamarin.Forms;
 

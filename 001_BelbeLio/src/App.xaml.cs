@@ -19,6 +19,8 @@ namespace BelbeLio
         {
             SyncfusionLicenseProvider.RegisterLicense("YOUR_SYNCFUSION_LICENSE_KEY");
             InitializeComponent();
+            // The device's theme is in place before any page opens.
+            ApplyTheme();
         }
 
         public static void ApplyTheme()

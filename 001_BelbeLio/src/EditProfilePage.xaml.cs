@@ -9,7 +9,6 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace BelbeLio
 {
-    [XamlFilePath("Pages\\EditProfilePage.xaml")]
     public partial class EditProfilePage : ContentPage
     {
         public EditProfilePage()

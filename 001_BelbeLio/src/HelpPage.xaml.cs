@@ -1,6 +1,5 @@
 using FreshMvvm;
 using Xamarin.Forms;
-using BelbeLio.ViewModels;
 
 namespace BelbeLio
 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Version.Plugin;
 using Syncfusion.XForms.MaskedEdit;
-using BelbeLio.Animations;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using BelbeLio.Helpers;

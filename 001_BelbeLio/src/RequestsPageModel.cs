@@ -5,7 +5,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using BelbeLio.Helpers;
 using BelbeLio.Models;
-using BelbeLio.Pages;
 using BelbeLio.Services;
 using Newtonsoft.Json;
 using Syncfusion.Licensing;

@@ -2,7 +2,6 @@ using FreshMvvm;
 using Microsoft.AppCenter.Crashes;
 using BelbeLio.Helpers;
 using BelbeLio.Models;
-using BelbeLio.Pages;
 using BelbeLio.Services;
 using System;
 using System.Collections.Generic;

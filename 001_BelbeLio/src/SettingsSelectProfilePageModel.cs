@@ -1,6 +1,5 @@
 using FreshMvvm;
 using Microsoft.AppCenter.Crashes;
-using BelbeLio.Controls;
 using BelbeLio.Helpers;
 using BelbeLio.Models;
 using BelbeLio.Services;
