@@ -713,7 +713,7 @@ namespace BelbeLio
                             int assignmentCount = 0;
 
                             //Get all official's assignments and count assignments for the assignment date
-                            if (associatedOrganizationObj != null && associatedOrganizationObj.MaxRequestsPerDay != 0)
+                            if (associatedOrganizationObj != null && associatedOrganizationObj.MaxRequestsPerDay != 0 || organization.MaxRequestsPerDay != 0)
                             {
                                 List<Assignment> assignments = await ApiHelper.Instance.GetOfficialAssignments();
 

@@ -434,6 +434,9 @@ namespace BelbeLio
                             await App.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
                         }
                     }
+                    // Undo the shift above, so a page left open after a failure keeps the chosen types.
+                    Official.SelectedPrimaryPhoneTypeIndex += 1;
+                    Official.SelectedSecondaryPhoneTypeIndex += 1;
                 });
             }
         }

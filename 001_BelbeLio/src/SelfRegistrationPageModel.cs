@@ -500,6 +500,9 @@ namespace BelbeLio
                                 break;
                         }
                     }
+                    // Undo the shift above, so a page left open after a failure keeps the chosen types.
+                    Official.SelectedPrimaryPhoneTypeIndex += 1;
+                    Official.SelectedSecondaryPhoneTypeIndex += 1;
                 });
             }
         }

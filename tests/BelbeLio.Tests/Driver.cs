@@ -35,6 +35,8 @@ namespace BelbeLio.Tests
         {
             // ApiHelper reads the address once, so every test's server listens on the same port.
             Environment.SetEnvironmentVariable("LANVOLIN_API_URL", $"http://127.0.0.1:{port}/");
+            // Dates and times on the pages follow the culture; the tests read them in the invariant one.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             StandInPlatform.Init();
         }
 

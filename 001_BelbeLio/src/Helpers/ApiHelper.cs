@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace BelbeLio.Helpers
 {
     /// <summary>
-    /// The officials API (routes: notes/api-contract.md), JSON both ways. Failures reach the
+    /// The officials API, JSON both ways. Failures reach the
     /// callers the way they test them: a 401 throws ApiUnauthorizedException (except
     /// GetUserProfileAsync, which answers null), no answer or a 5xx throws ApiException, and a
     /// refused change (400, 404, 409) gives false, 0 or -1 as each caller reads it. A call whose
