@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using BelbeLio.Models;
 using Newtonsoft.Json.Linq;
 using Syncfusion.XForms.Buttons;
@@ -72,9 +70,7 @@ namespace BelbeLio.Tests
             Segment(d, "Pending");
             Assert.Equal(new[] { 1011 }, Games(d));
 
-            var request = new HttpRequestMessage(HttpMethod.Post, Environment.GetEnvironmentVariable("LANVOLIN_API_URL") + "api/officials/10/assignments/9/confirm");
-            request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(Alex + ":" + Pw)));
-            Assert.True(new HttpClient().SendAsync(request).Result.IsSuccessStatusCode);
+            Assert.True(d.Send(HttpMethod.Post, "api/officials/10/assignments/9/confirm", Alex, Pw).IsSuccessStatusCode);
             StandInPlatform.Invoke(() => d.Find<ListView>().RefreshCommand.Execute(null));
             d.Idle();
             Assert.Contains("No Upcoming Pending Assignments", Shown(d));

@@ -14,9 +14,7 @@ namespace BelbeLio.Tests
 
         static void Open(Driver d, string menu)
         {
-            d.Start();
-            d.SignIn(Alex, Pw);
-            d.WaitFor<AssignmentsPage>();
+            AssignmentTests.SignIn(d);
             d.Menu(menu);
         }
 

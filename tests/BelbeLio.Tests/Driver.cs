@@ -298,10 +298,15 @@ namespace BelbeLio.Tests
         /// <summary>Reads the server's data as the user with those credentials.</summary>
         public JToken Get(string path, string email, string password = "Passw0rd")
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, $"http://127.0.0.1:{port}/{path}");
+            return JToken.Parse(Send(HttpMethod.Get, path, email, password).Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>Calls the server as the user with those credentials, as another device would.</summary>
+        public HttpResponseMessage Send(HttpMethod method, string path, string email, string password)
+        {
+            var request = new HttpRequestMessage(method, $"http://127.0.0.1:{port}/{path}");
             request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(email + ":" + password)));
-            var response = http.SendAsync(request).Result;
-            return JToken.Parse(response.Content.ReadAsStringAsync().Result);
+            return http.SendAsync(request).Result;
         }
 
         public void Dispose()
