@@ -311,6 +311,8 @@ namespace BelbeLio
                     // index at its default of 0.
                     DispositionIndex = GameReport.DispositionId - 2;
                 }
+                // The picker bound its index before the list arrived; tell it once more.
+                RaisePropertyChanged("DispositionIndex");
 
                 OfficialRole role = await ApiHelper.Instance.GetOfficialRole(Assignment.OfficialRoleId);
                 ScoringEnabled = role.EnableScoring;

@@ -220,6 +220,8 @@ namespace BelbeLio
                         }
                     }
                 }
+                // The pickers bound their indexes before the lists arrived; tell them once more.
+                RaisePropertyChanged("Official");
             }
             catch (ApiUnauthorizedException aue)
             {

@@ -209,6 +209,8 @@ namespace BelbeLio
                     States = CommonHelper.Instance.GetStateItemList(false);
 
                 PhoneTypes = CommonHelper.Instance.GetPhoneTypesList(true);
+                // The State picker bound its index before the list arrived; tell it once more.
+                RaisePropertyChanged("Official");
             }
             catch (ApiUnauthorizedException e1)
             {

@@ -1,6 +1,7 @@
 using System.Linq;
 using BelbeLio.Models;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.StandIn;
 using Xunit;
 
 namespace BelbeLio.Tests
@@ -70,6 +71,7 @@ namespace BelbeLio.Tests
                 driver.Type("Self Registration Code", "riverside");
                 driver.Tap("Register");
                 driver.WaitFor<SelfRegistrationPage>();
+                Assert.Equal("OR", StandInPlatform.Invoke(() => ((Picker)driver.Field("State")).SelectedItem));
                 driver.Tap("Create");
                 Assert.Contains("Certification Level", driver.Answer());
                 driver.Pick(driver.Find<Picker>(p => p.Title == "Certification Level *"), "State");

@@ -34,6 +34,7 @@ namespace BelbeLio.Tests
                 Assert.Contains("Primary Phone: (503)555-0110 (Cell)", Rows(d));
                 d.Tap("Edit");
                 d.WaitFor<EditProfilePage>();
+                Assert.Equal("OR", StandInPlatform.Invoke(() => ((Picker)d.Field("State")).SelectedItem));
                 Assert.Equal("503-555-0110", StandInPlatform.Invoke(() => ((Entry)d.Field("Phone Number")).Text));
                 d.Type("Phone Number", "971555019");
                 d.Pick("Phone Type", "Home");

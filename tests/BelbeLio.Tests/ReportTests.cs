@@ -77,6 +77,7 @@ namespace BelbeLio.Tests
 
             Open(d, "Submitted", 1001);
             Assert.False(StandInPlatform.Invoke(() => d.Find<Button>(b => b.Text == "Submit").IsVisible));
+            Assert.Equal("Game Played", StandInPlatform.Invoke(() => (((Picker)d.Field("Disposition")).SelectedItem as Disposition)?.Description));
             Assert.False(StandInPlatform.Invoke(() => Editable(d.Field("Home Score"))));
             Assert.Equal(("2", "1"), StandInPlatform.Invoke(() => (((Entry)d.Field("Home Score")).Text, ((Entry)d.Field("Away Score")).Text)));
             Assert.Contains("Rain", StandInPlatform.Invoke(() => d.Views().OfType<Label>().Select(l => l.Text).ToList()));
