@@ -387,7 +387,7 @@ namespace BelbeLio
                     return;
                 }
 
-                IsNotRecurring = !IsRecurring;
+                IsRecurring = !value;
                 RaisePropertyChanged(nameof(IsNotRecurring));
             }
         }
@@ -528,6 +528,7 @@ namespace BelbeLio
                         {"User", CommonHelper.Instance.GetUserId().ToString()},
                     };
                     Crashes.TrackError(e, attributes);
+                    Ai = false;
                     await Application.Current.MainPage.DisplayAlert(
                         CommonHelper.UNAUTHORIZED_LOGOUT_HEADER,
                         CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE,
@@ -543,6 +544,7 @@ namespace BelbeLio
                         {"User", CommonHelper.Instance.GetUserId().ToString()},
                     };
                     Crashes.TrackError(e, attributes);
+                    Ai = false;
                     await Application.Current.MainPage.DisplayAlert(
                         CommonHelper.SERVICE_ERROR_HEADER,
                         CommonHelper.SERVICE_ERROR_MESSAGE,

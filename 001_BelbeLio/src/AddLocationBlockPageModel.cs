@@ -219,6 +219,7 @@ namespace BelbeLio
                         {"User", CommonHelper.Instance.GetUserId().ToString()},
                     };
                     Crashes.TrackError(e, attributes);
+                    Ai = false;
                     await Application.Current.MainPage.DisplayAlert(
                         CommonHelper.UNAUTHORIZED_LOGOUT_HEADER,
                         CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE,
@@ -234,6 +235,7 @@ namespace BelbeLio
                         {"User", CommonHelper.Instance.GetUserId().ToString()},
                     };
                     Crashes.TrackError(e, attributes);
+                    Ai = false;
                     await Application.Current.MainPage.DisplayAlert(
                         CommonHelper.SERVICE_ERROR_HEADER,
                         CommonHelper.SERVICE_ERROR_MESSAGE,

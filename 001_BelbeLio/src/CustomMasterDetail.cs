@@ -157,6 +157,10 @@ namespace BelbeLio
             // On click event
             menuList.ItemSelected += async (sender, args) =>
             {
+                // Clearing the selection below fires this again with no item.
+                if (args.SelectedItem == null)
+                    return;
+
                 // Get the selected item
                 switch (((CustomMasterPageItem)args.SelectedItem).Title)
                 {
@@ -214,8 +218,9 @@ namespace BelbeLio
                         }
                 }
 
-                // Hide the menu
+                // Hide the menu, and clear the selection so the same section can be tapped again
                 IsPresented = false;
+                menuList.SelectedItem = null;
             };
 
             return menuList;

@@ -439,8 +439,8 @@ namespace BelbeLio
                         OfficialDetails = new List<ListItem>();
                     }
 
-                    // AssignmentDetails is set here, after the server calls, so a thrown
-                    // ApiException leaves the previous details in place.
+                    // AssignmentDetails is set here, after the server calls; a thrown
+                    // ApiException sets it in the catch below.
                     AssignmentDetails = assignmentDetails;
                 });
             }
@@ -465,8 +465,9 @@ namespace BelbeLio
                     { "User", CommonHelper.Instance.GetUserId().ToString() },
                 };
                 // Other service errors are logged with the user id and shown as a generic alert;
-                // the page stays open.
+                // the page stays open with the details built from the assignment itself.
                 Crashes.TrackError(aex, attributes);
+                AssignmentDetails = assignmentDetails;
 
                 //Show Alert
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
@@ -517,8 +518,8 @@ namespace BelbeLio
                     {
                         Ai = true;
                         bool isConfirmed = await ApiHelper.Instance.ConfirmAssignment(Assignment.Id);
-                        // Ai is cleared only on a normal return; if the call throws, the catch
-                        // blocks leave the busy indicator on.
+                        // Ai is cleared here on a normal return, and in the catch for a service
+                        // error.
                         Ai = false;
 
                         if (isConfirmed)
@@ -552,6 +553,7 @@ namespace BelbeLio
                             { "User", CommonHelper.Instance.GetUserId().ToString() },
                         };
                         Crashes.TrackError(aex, attributes);
+                        Ai = false;
 
                         //Show Alert
                         await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
@@ -605,6 +607,7 @@ namespace BelbeLio
                             { "User", CommonHelper.Instance.GetUserId().ToString() },
                         };
                         Crashes.TrackError(aex, attributes);
+                        Ai = false;
 
                         //Show Alert
                         await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
@@ -658,6 +661,7 @@ namespace BelbeLio
                             { "User", CommonHelper.Instance.GetUserId().ToString() },
                         };
                         Crashes.TrackError(aex, attributes);
+                        Ai = false;
 
                         //Show Alert
                         await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
@@ -810,6 +814,8 @@ namespace BelbeLio
                             { "User", CommonHelper.Instance.GetUserId().ToString() },
                         };
                         Crashes.TrackError(aex, attributes);
+                        Ai = false;
+                        RequestEnabled = true;
 
                         //Show Alert
                         await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);

@@ -148,12 +148,14 @@ namespace BelbeLio
                     catch (ApiUnauthorizedException apiUnauthorizedException)
                     {
                         Microsoft.AppCenter.Crashes.Crashes.TrackError(apiUnauthorizedException, new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } });
+                        IsBusy = false;
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
                         CommonHelper.Instance.Logout();
                     }
                     catch (ApiException apiException)
                     {
                         Microsoft.AppCenter.Crashes.Crashes.TrackError(apiException, new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } });
+                        IsBusy = false;
                         await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
                     }  
                 });

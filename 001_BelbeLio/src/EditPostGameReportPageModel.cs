@@ -382,8 +382,8 @@ namespace BelbeLio
                 int selectedDisposition = DispositionIndex;
                 // Scores are checked only when the role scores, the official attended and the
                 // first disposition is picked; any other combination zeroes the scores below
-                // instead, so the later Convert.ToInt32 calls always get digit strings or the
-                // literal "0".
+                // instead, so the later Convert.ToInt32 calls always get digit strings that fit
+                // an int or the literal "0".
                 if (ScoringEnabled && GameReport.OfficialAttended && selectedDisposition == 0)
                 {
                     if (scoresPerMatch > 1)
@@ -394,7 +394,7 @@ namespace BelbeLio
                             {
                                 validationErrors.Add("Home Team Scores Required.");
                             }
-                            else if (!CommonHelper.Instance.IsDigitsOnly(HomeScores[i]))
+                            else if (!CommonHelper.Instance.IsDigitsOnly(HomeScores[i]) || !int.TryParse(HomeScores[i], out _))
                             {
                                 validationErrors.Add("Home Team Scores Must Be Numbers Only.");
                             }
@@ -403,7 +403,7 @@ namespace BelbeLio
                             {
                                 validationErrors.Add("Away Team Scores Required.");
                             }
-                            else if (!CommonHelper.Instance.IsDigitsOnly(AwayScores[i]))
+                            else if (!CommonHelper.Instance.IsDigitsOnly(AwayScores[i]) || !int.TryParse(AwayScores[i], out _))
                             {
                                 validationErrors.Add("Away Team Scores Must Be Numbers Only.");
                             }
@@ -423,7 +423,7 @@ namespace BelbeLio
                         {
                             validationErrors.Add("Home Team Score Required.");
                         }
-                        else if (!CommonHelper.Instance.IsDigitsOnly(HomeScore))
+                        else if (!CommonHelper.Instance.IsDigitsOnly(HomeScore) || !int.TryParse(HomeScore, out _))
                         {
                             validationErrors.Add("Home Team Score Must Be Numbers Only.");
                         }
@@ -432,7 +432,7 @@ namespace BelbeLio
                         {
                             validationErrors.Add("Away Team Score Required.");
                         }
-                        else if (!CommonHelper.Instance.IsDigitsOnly(AwayScore))
+                        else if (!CommonHelper.Instance.IsDigitsOnly(AwayScore) || !int.TryParse(AwayScore, out _))
                         {
                             validationErrors.Add("Away Team Score Must Be Numbers Only.");
                         }
@@ -555,12 +555,14 @@ namespace BelbeLio
             catch (ApiUnauthorizedException bex)
             {
                 Crashes.TrackError(bex, new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } });
+                Ai = false;
                 await App.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
                 CommonHelper.Instance.Logout();
             }
             catch (ApiException bex)
             {
                 Crashes.TrackError(bex, new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } });
+                Ai = false;
                 await App.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
             }
         });

@@ -290,9 +290,9 @@ namespace BelbeLio
                         }
                     }
 
-                    // After the shift, an index above 0 counts as a chosen type, and a chosen type
-                    // needs a number.
-                    if (Official.SelectedPrimaryPhoneTypeIndex > 0 && PrimaryPhoneNumberUnformatted.Length == 0)
+                    // After the shift, an index of 0 or above counts as a chosen type, and a chosen
+                    // type needs a number.
+                    if (Official.SelectedPrimaryPhoneTypeIndex >= 0 && PrimaryPhoneNumberUnformatted.Length == 0)
                     {
                         validateMessages.Add("Primary Phone Type: Primary Phone Number required for phone type.");
                     }
@@ -317,7 +317,7 @@ namespace BelbeLio
                         }
                     }
 
-                    if (Official.SelectedSecondaryPhoneTypeIndex > 0 && SecondaryPhoneNumberUnformatted.Length == 0)
+                    if (Official.SelectedSecondaryPhoneTypeIndex >= 0 && SecondaryPhoneNumberUnformatted.Length == 0)
                     {
                         validateMessages.Add("Secondary Phone Type: Secondary Phone Number required for phone type.");
                     }
@@ -424,6 +424,7 @@ namespace BelbeLio
                         {
                             var properties = new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } };
                             Crashes.TrackError(aue, properties);
+                            Ai = false;
                             await App.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
                             // An expired session during save signs the user out, as it does during
                             // load.
@@ -433,6 +434,7 @@ namespace BelbeLio
                         {
                             var properties = new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } };
                             Crashes.TrackError(ex, properties);
+                            Ai = false;
                             await App.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
                         }
                     }

@@ -131,10 +131,9 @@ namespace BelbeLio
                     {
                         if (responseUser.StatusId == 1)
                         {
-                            // Save login credentials
+                            // Save login credentials; the password is kept in secure storage only
                             Application.Current.Properties["UserId"] = responseUser.Id;
                             Application.Current.Properties["Email"] = EmailEntry;
-                            Application.Current.Properties["Password"] = PasswordEntry;
                             Application.Current.Properties["ICalUrl"] = responseUser.ICalUrl;
 
                             // Try storing password

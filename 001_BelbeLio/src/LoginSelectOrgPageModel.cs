@@ -38,6 +38,8 @@ namespace BelbeLio
         protected override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
+            // Back from the profile picker, the same organization can be chosen again.
+            SelectedOrg = null;
         }
 
         public override void Init(object initData)

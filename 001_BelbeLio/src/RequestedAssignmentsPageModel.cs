@@ -95,12 +95,12 @@ namespace BelbeLio
                     requestedAssignments.AddRange(await ApiHelper.Instance.GetUnavailableGamesForOfficial(filter));
                 }
 
-                // With no games, the page is popped, but execution continues and still builds an
-                // empty list on the popped page model.
+                // With no games, the page is popped and nothing more is built.
                 if (requestedAssignments.Count == 0)
                 {
                     await Application.Current.MainPage.DisplayAlert("No Games Found", "Make sure your Search criteria above is for All Locations, All Roles and All Types with no Game Date, then click Search. If there are still no games it means there are no games for you to officiate at this time.", "OK");
                     await CoreMethods.PopPageModel(false, true);
+                    return;
                 }
 
                 // A single section is built; Assignments stays a list of sections for grouped
@@ -110,8 +110,7 @@ namespace BelbeLio
                 assignments.Add(RequestedAssignments);
                 
                 Assignments = assignments;
-                // IsRefreshing is cleared only on success; after either caught exception the
-                // indicator stays on.
+                // IsRefreshing is cleared here on success, and in the catch for a service error.
                 IsRefreshing = false;
             }
             catch (ApiUnauthorizedException u)
@@ -125,6 +124,7 @@ namespace BelbeLio
             {
                 var properties = new Dictionary<string, string> { { "User", CommonHelper.Instance.GetUserId().ToString() } };
                 Crashes.TrackError(ae, properties);
+                IsRefreshing = false;
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
             }
         }

@@ -233,12 +233,16 @@ namespace BelbeLio
             }
 
             // These ids are kept in the application properties for the registration page to read;
-            // AssociatedOrgId is written only when above 0, so an earlier value may remain.
+            // AssociatedOrgId is written only when above 0, and an earlier value is removed.
             Application.Current.Properties["OrgId"] = org.OrganizationId;
 
             if (org.AssociatedOrganizationId > 0)
             {
                 Application.Current.Properties["AssociatedOrgId"] = org.AssociatedOrganizationId;
+            }
+            else
+            {
+                Application.Current.Properties.Remove("AssociatedOrgId");
             }
 
             await CoreMethods.PushPageModel<SelfRegistrationPageModel>(true);

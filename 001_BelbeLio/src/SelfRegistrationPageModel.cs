@@ -299,7 +299,7 @@ namespace BelbeLio
                         }
                     }
 
-                    if (PrimaryPhoneNumberUnformatted.Length > 0 && Official.SelectedPrimaryPhoneTypeIndex != 0 && PrimaryPhoneNumberUnformatted.Length == 0)
+                    if (Official.SelectedPrimaryPhoneTypeIndex >= 0 && PrimaryPhoneNumberUnformatted.Length == 0)
                     {
                         validateMessages.Add("Primary Phone Type. Primary Phone Number required for phone type.");
                     }
@@ -325,7 +325,7 @@ namespace BelbeLio
                         }
                     }
 
-                    if (SecondaryPhoneNumberUnformatted.Length > 0 && Official.SelectedSecondaryPhoneTypeIndex != 0 && SecondaryPhoneNumberUnformatted.Length == 0)
+                    if (Official.SelectedSecondaryPhoneTypeIndex >= 0 && SecondaryPhoneNumberUnformatted.Length == 0)
                     {
                         validateMessages.Add("Secondary Phone Type. Secondary Phone Number required for phone type.");
                     }
@@ -392,18 +392,6 @@ namespace BelbeLio
                         if (Official.SelectedStateIndex != -1)
                             Official.State = States[Official.SelectedStateIndex];
 
-                        //default status
-                        List<OfficialStatus> statuses = await ApiHelper.Instance.GetOfficialStatuses(Organization.OrganizationId);
-
-                        foreach (OfficialStatus status in statuses)
-                        {
-                            if (status.IsDefault)
-                            {
-                                Official.StatusId = status.Id;
-                                break;
-                            }
-                        }
-
                         // 1 means unauthorized and 2 means any other API error. The alerts and
                         // logout run after the try block, keyed on this value.
                         int buttonType = 0;
@@ -411,6 +399,18 @@ namespace BelbeLio
 
                         try
                         {
+                            //default status
+                            List<OfficialStatus> statuses = await ApiHelper.Instance.GetOfficialStatuses(Organization.OrganizationId);
+
+                            foreach (OfficialStatus status in statuses)
+                            {
+                                if (status.IsDefault)
+                                {
+                                    Official.StatusId = status.Id;
+                                    break;
+                                }
+                            }
+
                             int officialId = await ApiHelper.Instance.CreateOfficial(Official, Organization.OrganizationId);
                             Busy = false;
 
@@ -466,11 +466,13 @@ namespace BelbeLio
                         }
                         catch (ApiUnauthorizedException e)
                         {
+                            Busy = false;
                             buttonType = 1;
                             exception = e;
                         }
                         catch (ApiException e)
                         {
+                            Busy = false;
                             buttonType = 2;
                             exception = e;
                         }

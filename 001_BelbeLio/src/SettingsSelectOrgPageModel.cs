@@ -42,6 +42,8 @@ namespace BelbeLio
         protected override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
+            // Back from the profile picker, the same organization can be chosen again.
+            SelectedOrg = null;
         }
 
         /// <summary>
@@ -65,8 +67,8 @@ namespace BelbeLio
                 if (object.Equals(_selectedOrg, value))
                     return;
 
-                // The selection is not reset after the command runs. Tapping the already selected
-                // organization again does not fire OrgSelected.
+                // The selection is reset each time the page appears, so tapping the organization
+                // chosen before fires OrgSelected again.
                 _selectedOrg = value;
                 RaisePropertyChanged();
 

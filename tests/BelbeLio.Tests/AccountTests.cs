@@ -68,10 +68,17 @@ namespace BelbeLio.Tests
                 driver.SignIn("casey.nguyen@example.com", "Welcome4");
                 Assert.StartsWith("No Official Account Found: ", driver.Answer());
                 driver.WaitFor<SelfRegistrationCodePage>();
+                // A code of another organization's associated organization, left for RIVERSIDE.
+                driver.Type("Self Registration Code", "METRONORTH");
+                driver.Tap("Register");
+                driver.WaitFor<SelfRegistrationPage>();
+                driver.Back();
                 driver.Type("Self Registration Code", "riverside");
                 driver.Tap("Register");
                 driver.WaitFor<SelfRegistrationPage>();
                 Assert.Equal("OR", StandInPlatform.Invoke(() => ((Picker)driver.Field("State")).SelectedItem));
+                driver.Type("Phone Number", "5035550177");
+                driver.Pick("Phone Type", "Cell");
                 driver.Tap("Create");
                 Assert.Contains("Certification Level", driver.Answer());
                 driver.Pick(driver.Find<Picker>(p => p.Title == "Certification Level *"), "State");
@@ -83,8 +90,30 @@ namespace BelbeLio.Tests
                 Assert.Equal("Casey", (string)official["FirstName"]);
                 Assert.Equal("Salem", (string)official["City"]);
                 Assert.Equal("OR", (string)official["State"]);
+                Assert.Equal(4, (int)official["PhoneTypeId"]);
                 var fields = driver.Get($"api/organizations/1/custom-fields?categoryId=6&keyId={official["Id"]}", "casey.nguyen@example.com", "Welcome4");
                 Assert.Equal("State", (string)fields.First(f => (int)f["CustomField"]["Id"] == 1)["CustomFieldValue"]["ItemValue"]);
+            }
+        }
+
+        [Fact]
+        public void SelfRegistrationServiceFailureLeavesTheFormUsable()
+        {
+            using (var driver = new Driver())
+            {
+                driver.Start();
+                driver.SignIn("casey.nguyen@example.com", "Welcome4");
+                driver.Answer();
+                driver.WaitFor<SelfRegistrationCodePage>();
+                driver.Type("Self Registration Code", "riverside");
+                driver.Tap("Register");
+                driver.WaitFor<SelfRegistrationPage>();
+                driver.Pick(driver.Find<Picker>(p => p.Title == "Certification Level *"), "State");
+                driver.StopServer();
+                driver.Tap("Create");
+                Assert.StartsWith("Service Error", driver.Answer());
+                Assert.False(driver.Busy);
+                Assert.IsType<SelfRegistrationPage>(driver.Screen);
             }
         }
 

@@ -185,6 +185,14 @@ namespace BelbeLio.Tests
             Assert.Equal(new[] { 1013 }, Games(d));
             Assert.Equal(2, (int)Mine(d, 1018)["AssignmentStatusId"]);
             Assert.Equal(1, (int)Mine(d, 1018)["OfficialRoleId"]);
+
+            d.Select<Assignment>(a => a.OrganizationGameNumber == 1013);
+            d.WaitFor<EditAssignmentPage>();
+            d.StopServer();
+            d.Tap("Request");
+            Assert.StartsWith("Service Error", d.Answer());
+            Assert.False(d.Busy);
+            Assert.True(StandInPlatform.Invoke(() => d.Find<Button>(b => b.Text == "Request").IsEnabled));
         }
 
         // Daily request limit and auto-confirm: the organization's in mode "S", the associated organization's in mode "M".

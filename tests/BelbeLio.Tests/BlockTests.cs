@@ -69,6 +69,14 @@ namespace BelbeLio.Tests
                 Assert.Equal(("Mo, Fr", "6:00 PM - 9:00 PM"), (recurring.DaysDescription, recurring.TimeDescription));
                 Assert.Equal(new[] { false, true, false, false, false, true, false },
                     Server(d, "availability-blocks").Single(b => (int)b["Id"] == recurring.Id)["RecurringDays"].ToObject<bool[]>());
+
+                d.Tap("Add");
+                d.WaitFor<AddAvailabilityBlockPage>();
+                Set(d, "End Time*", new TimeSpan(23, 0, 0));
+                d.StopServer();
+                d.Tap("Add");
+                Assert.StartsWith("Service Error", d.Answer());
+                Assert.False(d.Busy);
             }
         }
 
@@ -129,6 +137,14 @@ namespace BelbeLio.Tests
                 d.WaitFor<LocationBlocksPage>();
                 Assert.Single(d.Items<OfficialLocationAvailability>());
                 Assert.Equal(new[] { 3 }, Server(d, "location-blocks").Select(b => (int)b["LocationId"]));
+
+                d.Tap("Add");
+                d.WaitFor<AddLocationBlockPage>();
+                d.Pick("Location", "Riverside Park - Field 2");
+                d.StopServer();
+                d.Tap("Block Location");
+                Assert.StartsWith("Service Error", d.Answer());
+                Assert.False(d.Busy);
             }
         }
 

@@ -108,6 +108,23 @@ namespace BelbeLio.Tests
 
         public Page Screen => StandInPlatform.CurrentPage;
 
+        /// <summary>The officials API stops answering, as when the phone loses its connection.</summary>
+        public void StopServer()
+        {
+            server.Kill();
+            server.WaitForExit();
+        }
+
+        /// <summary>Whether a busy indicator runs on the page in view.</summary>
+        public bool Busy => Views().OfType<ActivityIndicator>().Any(a => StandInPlatform.Invoke(() => a.IsRunning));
+
+        /// <summary>Goes back one page, as the back button does.</summary>
+        public void Back()
+        {
+            StandInPlatform.Invoke(() => Screen.Navigation.PopAsync());
+            Idle();
+        }
+
         public void Idle() => StandInPlatform.WaitForIdle(Timeout);
 
         /// <summary>Waits until the page of that type is in view.</summary>

@@ -50,6 +50,13 @@ namespace BelbeLio.Tests
                 var official = d.Get("api/officials/10", Alex, Pw);
                 Assert.Equal(("971", "555-0199", 2), ((string)official["PhoneAreaCode"], (string)official["PhoneNumber"], (int)official["PhoneTypeId"]));
                 Assert.Equal("State", (string)d.Get("api/organizations/1/custom-fields?categoryId=6&keyId=10", Alex, Pw)[0]["CustomFieldValue"]["ItemValue"]);
+
+                d.Tap("Edit");
+                d.WaitFor<EditProfilePage>();
+                d.StopServer();
+                d.Tap("Update");
+                Assert.StartsWith("Service Error", d.Answer());
+                Assert.False(d.Busy);
             }
         }
 
@@ -73,6 +80,10 @@ namespace BelbeLio.Tests
                 Assert.False(Switch(d, "Request Processed"));
 
                 d.Tap("Change Profile");
+                d.WaitFor<SettingsSelectOrgPage>();
+                d.Select<Organization>(o => o.OrganizationId == 2);
+                d.WaitFor<SettingsSelectProfilePage>();
+                d.Back();
                 d.WaitFor<SettingsSelectOrgPage>();
                 d.Select<Organization>(o => o.OrganizationId == 2);
                 d.WaitFor<SettingsSelectProfilePage>();

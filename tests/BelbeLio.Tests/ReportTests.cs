@@ -82,6 +82,12 @@ namespace BelbeLio.Tests
             Assert.Equal(("2", "1"), StandInPlatform.Invoke(() => (((Entry)d.Field("Home Score")).Text, ((Entry)d.Field("Away Score")).Text)));
             Assert.Contains("Rain", StandInPlatform.Invoke(() => d.Views().OfType<Label>().Select(l => l.Text).ToList()));
             Assert.Empty(d.Views().OfType<Picker>().Where(p => p.Title == "Weather Conditions"));
+
+            Open(d, "Pending", 1003);
+            d.StopServer();
+            d.Tap("Submit");
+            Assert.StartsWith("Service Error", d.Answer());
+            Assert.False(d.Busy);
         }
 
         // Scores are required and numeric for a played game only; other dispositions and non-scoring roles submit 0-0.

@@ -20,6 +20,8 @@ namespace BelbeLio.Tests
                 driver.SignIn("alex.morgan@example.com", "Referee1");
                 driver.WaitFor<AssignmentsPage>();
                 Assert.IsType<CustomMasterDetail>(StandInPlatform.Invoke(() => Application.Current.MainPage));
+                // The password is kept in secure storage, not in the app's plain properties.
+                Assert.DoesNotContain("Referee1", System.IO.File.ReadAllText(System.IO.Path.Combine(StandInPlatform.DataFolder, "properties.xml")));
 
                 driver.Restart();
                 driver.WaitFor<AssignmentsPage>();

@@ -156,7 +156,7 @@ namespace BelbeLio.Helpers
                     {
                         Label label = new Label() { FontAttributes = FontAttributes.Bold };
                         String requiredIndicator = "";
-                        if (customFieldAndValueObj.CustomField.IsRequired || !config.Enabled)
+                        if (customFieldAndValueObj.CustomField.IsRequired && config.Enabled)
                         {
                             requiredIndicator = " *";
                         }

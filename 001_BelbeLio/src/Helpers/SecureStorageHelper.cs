@@ -49,8 +49,9 @@ namespace BelbeLio.Helpers
             catch (Exception ex)
             {
                 // Reads the fallback only after SecureStorage throws. A value written there
-                // earlier by SetAsync is found under the same key.
-                return Application.Current.Properties[key];
+                // earlier by SetAsync is found under the same key; a key never written gives null.
+                Application.Current.Properties.TryGetValue(key, out object value);
+                return value;
             }
         }
 
