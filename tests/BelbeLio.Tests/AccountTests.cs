@@ -109,10 +109,7 @@ namespace BelbeLio.Tests
                 driver.Tap("Register");
                 driver.WaitFor<SelfRegistrationPage>();
                 driver.Pick(driver.Find<Picker>(p => p.Title == "Certification Level *"), "State");
-                driver.StopServer();
-                driver.Tap("Create");
-                Assert.StartsWith("Service Error", driver.Answer());
-                Assert.False(driver.Busy);
+                driver.TapWithServerStopped("Create");
                 Assert.IsType<SelfRegistrationPage>(driver.Screen);
             }
         }

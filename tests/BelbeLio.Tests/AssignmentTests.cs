@@ -188,10 +188,7 @@ namespace BelbeLio.Tests
 
             d.Select<Assignment>(a => a.OrganizationGameNumber == 1013);
             d.WaitFor<EditAssignmentPage>();
-            d.StopServer();
-            d.Tap("Request");
-            Assert.StartsWith("Service Error", d.Answer());
-            Assert.False(d.Busy);
+            d.TapWithServerStopped("Request");
             Assert.True(StandInPlatform.Invoke(() => d.Find<Button>(b => b.Text == "Request").IsEnabled));
         }
 

@@ -73,10 +73,7 @@ namespace BelbeLio.Tests
                 d.Tap("Add");
                 d.WaitFor<AddAvailabilityBlockPage>();
                 Set(d, "End Time*", new TimeSpan(23, 0, 0));
-                d.StopServer();
-                d.Tap("Add");
-                Assert.StartsWith("Service Error", d.Answer());
-                Assert.False(d.Busy);
+                d.TapWithServerStopped("Add");
             }
         }
 
@@ -141,10 +138,7 @@ namespace BelbeLio.Tests
                 d.Tap("Add");
                 d.WaitFor<AddLocationBlockPage>();
                 d.Pick("Location", "Riverside Park - Field 2");
-                d.StopServer();
-                d.Tap("Block Location");
-                Assert.StartsWith("Service Error", d.Answer());
-                Assert.False(d.Busy);
+                d.TapWithServerStopped("Block Location");
             }
         }
 

@@ -108,15 +108,18 @@ namespace BelbeLio.Tests
 
         public Page Screen => StandInPlatform.CurrentPage;
 
-        /// <summary>The officials API stops answering, as when the phone loses its connection.</summary>
-        public void StopServer()
+        /// <summary>
+        /// The officials API stops answering, as when the phone loses its connection, and the button
+        /// with that text is tapped: a service error alert, and no busy indicator left running.
+        /// </summary>
+        public void TapWithServerStopped(string text)
         {
             server.Kill();
             server.WaitForExit();
+            Tap(text);
+            Assert.StartsWith("Service Error", Answer());
+            Assert.False(Views().OfType<ActivityIndicator>().Any(a => StandInPlatform.Invoke(() => a.IsRunning)));
         }
-
-        /// <summary>Whether a busy indicator runs on the page in view.</summary>
-        public bool Busy => Views().OfType<ActivityIndicator>().Any(a => StandInPlatform.Invoke(() => a.IsRunning));
 
         /// <summary>Goes back one page, as the back button does.</summary>
         public void Back()

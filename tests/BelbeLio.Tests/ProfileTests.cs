@@ -53,10 +53,7 @@ namespace BelbeLio.Tests
 
                 d.Tap("Edit");
                 d.WaitFor<EditProfilePage>();
-                d.StopServer();
-                d.Tap("Update");
-                Assert.StartsWith("Service Error", d.Answer());
-                Assert.False(d.Busy);
+                d.TapWithServerStopped("Update");
             }
         }
 

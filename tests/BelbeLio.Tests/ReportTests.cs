@@ -84,10 +84,7 @@ namespace BelbeLio.Tests
             Assert.Empty(d.Views().OfType<Picker>().Where(p => p.Title == "Weather Conditions"));
 
             Open(d, "Pending", 1003);
-            d.StopServer();
-            d.Tap("Submit");
-            Assert.StartsWith("Service Error", d.Answer());
-            Assert.False(d.Busy);
+            d.TapWithServerStopped("Submit");
         }
 
         // Scores are required and numeric for a played game only; other dispositions and non-scoring roles submit 0-0.
