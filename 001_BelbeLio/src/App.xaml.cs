@@ -53,16 +53,16 @@ namespace BelbeLio
                 }
                 if (isUserLoggedIn == true)
                 {
-                    var pw = (string)await SecureStorageHelper.Instance.GetAsync("Password");
-                    var e = (string)await SecureStorageHelper.Instance.GetAsync("Email");
+                    var password = (string)await SecureStorageHelper.Instance.GetAsync("Password");
+                    var email = (string)await SecureStorageHelper.Instance.GetAsync("Email");
                     // A blank email or password counts as signed out.
-                    if(string.IsNullOrWhiteSpace(pw) || string.IsNullOrWhiteSpace(e))
+                    if(string.IsNullOrWhiteSpace(password) || string.IsNullOrWhiteSpace(email))
                     {
                         isUserLoggedIn = false;
                     }
                     else
                     {
-                        ApiHelper.Instance.SetAuthenticationHeaderValue(e, pw);
+                        ApiHelper.Instance.SetAuthenticationHeaderValue(email, password);
                         MainPage = CommonHelper.Instance.GetMenu();
                     }
                 }

@@ -144,18 +144,18 @@ namespace BelbeLio
                             try
                             {
                                 // Get the list of associated organizations
-                                List<Organization> orgsqr = await ApiHelper.Instance.GetOfficialOrganizations();
+                                List<Organization> organizations = await ApiHelper.Instance.GetOfficialOrganizations();
 
-                                if (orgsqr.Count == 1)
+                                if (organizations.Count == 1)
                                 {
                                     // If exactly one found, save the org id
 
-                                    Application.Current.Properties["OrgId"] = orgsqr[0].OrganizationId;
+                                    Application.Current.Properties["OrgId"] = organizations[0].OrganizationId;
 
                                     // Retrieve the official profiles list from the one org
-                                    List<Official> respOffs = await ApiHelper.Instance.GetOfficialsByOrganization(orgsqr[0].OrganizationId);
+                                    List<Official> officials = await ApiHelper.Instance.GetOfficialsByOrganization(organizations[0].OrganizationId);
 
-                                    if (respOffs.Count == 1)
+                                    if (officials.Count == 1)
                                     {
                                         // If exactly one found, save the official id
 
@@ -178,7 +178,7 @@ namespace BelbeLio
 
                                         // Move to home view if single official found
                                         Application.Current.Properties["IsUserLoggedIn"] = true;
-                                        Application.Current.Properties["OfficialId"] = respOffs[0].Id;
+                                        Application.Current.Properties["OfficialId"] = officials[0].Id;
                                         await Application.Current.SavePropertiesAsync();
 
                                         // Set to previous master page
@@ -190,36 +190,36 @@ namespace BelbeLio
 
                                         // if organization allows multiple officials per email, use official's organization instead
 
-                                        if ( (orgsqr[0].OfficialsModuleMode != null) && orgsqr[0].OfficialsModuleMode.Equals("M") )
+                                        if ( (organizations[0].OfficialsModuleMode != null) && organizations[0].OfficialsModuleMode.Equals("M") )
                                         {
                                             // Loop each official to retrieve
-                                            foreach(var rof in respOffs)
+                                            foreach(var official in officials)
                                             {
-                                                List<Organization> osqr = await ApiHelper.Instance.GetOfficialAssociatedOrganizations(rof.Id);
+                                                List<Organization> associatedOrganizations = await ApiHelper.Instance.GetOfficialAssociatedOrganizations(official.Id);
 
-                                                if ( osqr.Count > 0 )
+                                                if ( associatedOrganizations.Count > 0 )
                                                 {
                                                     // There should be 1 organization for the official profile, but in case the official is registered less buggy as compared to duplicating the official records:
 
-                                                    rof.OrganizationName = osqr[0].OrganizationName;
+                                                    official.OrganizationName = associatedOrganizations[0].OrganizationName;
                                                 }
                                                 else
                                                 {
                                                     // default to the one organization for the email account
 
-                                                    rof.OrganizationName = orgsqr[0].OrganizationName;
+                                                    official.OrganizationName = organizations[0].OrganizationName;
                                                 }
                                             }
                                         }
 
                                         // Go to the multiple official profile selection
-                                        await CoreMethods.PushPageModel<LoginSelectProfilePageModel>(respOffs, false, true);
+                                        await CoreMethods.PushPageModel<LoginSelectProfilePageModel>(officials, false, true);
                                     }
                                 }
-                                else if (orgsqr.Count > 1)
+                                else if (organizations.Count > 1)
                                 {
                                     // Show the multiple organization selection page
-                                    await CoreMethods.PushPageModel<LoginSelectOrgPageModel>(orgsqr, false, true);
+                                    await CoreMethods.PushPageModel<LoginSelectOrgPageModel>(organizations, false, true);
                                 }
                                 else
                                 {

@@ -82,9 +82,9 @@ namespace BelbeLio
                     try
                     {
                         // Get the list of continue with available profiles
-                        List<Official> respOffs = await ApiHelper.Instance.GetOfficialsByOrganization(organization.OrganizationId);
+                        List<Official> officials = await ApiHelper.Instance.GetOfficialsByOrganization(organization.OrganizationId);
 
-                        if (respOffs.Count == 1)
+                        if (officials.Count == 1)
                         {
                             // Auto continue with the one and only Official Profile
 
@@ -107,7 +107,7 @@ namespace BelbeLio
 
                             // Move to home view
                             Application.Current.Properties["IsUserLoggedIn"] = true;
-                            Application.Current.Properties["OfficialId"] = respOffs[0].Id;
+                            Application.Current.Properties["OfficialId"] = officials[0].Id;
                             await Application.Current.SavePropertiesAsync();
 
                             // Set to previous master page
@@ -118,27 +118,27 @@ namespace BelbeLio
                             if ((organization.OfficialsModuleMode != null) && organization.OfficialsModuleMode.Equals("M"))
                             {
                                 // Loop each official to retrieve
-                                foreach (var rof in respOffs)
+                                foreach (var official in officials)
                                 {
-                                    List<Organization> osqr = await ApiHelper.Instance.GetOfficialAssociatedOrganizations(rof.Id);
+                                    List<Organization> associatedOrganizations = await ApiHelper.Instance.GetOfficialAssociatedOrganizations(official.Id);
 
-                                    if (osqr.Count > 0)
+                                    if (associatedOrganizations.Count > 0)
                                     {
                                         // There should be 1 organization for the official profile, but in case the official is registered less buggy as compared to duplicating the official records:
 
-                                        rof.OrganizationName = osqr[0].OrganizationName;
+                                        official.OrganizationName = associatedOrganizations[0].OrganizationName;
                                     }
                                     else
                                     {
                                         // default to the one organization for the email account
 
-                                        rof.OrganizationName = organization.OrganizationName;
+                                        official.OrganizationName = organization.OrganizationName;
                                     }
                                 }
                             }
 
                             // Go to the multiple official profile selection
-                            await CoreMethods.PushPageModel<LoginSelectProfilePageModel>(respOffs, false, true);
+                            await CoreMethods.PushPageModel<LoginSelectProfilePageModel>(officials, false, true);
                         }
                     }
                     catch (ApiException ex)

@@ -18,19 +18,19 @@ namespace BelbeLio
         {
         }
 
-        List<Official> _offs;
+        List<Official> _officials;
         public List<Official> Officials
         {
             get
             {
-                return _offs;
+                return _officials;
             }
             set
             {
-                if (object.Equals(_offs, value))
+                if (object.Equals(_officials, value))
                     return;
 
-                _offs = value;
+                _officials = value;
                 RaisePropertyChanged(nameof(Officials));
             }
         }
