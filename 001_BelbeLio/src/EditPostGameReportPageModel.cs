@@ -222,7 +222,7 @@ namespace BelbeLio
         public EditPostGameReportPageModel()
         {
             customFieldsConfiguration = new CustomFieldConfiguration();
-            customFieldsConfiguration.CategoryId = 7;
+            customFieldsConfiguration.CategoryId = CustomFieldHelper.CustomFieldCategory.OfficialGameReport;
             customFieldsConfiguration.IsPublicPage = true;
             customFieldsConfiguration.OrganizationId = CommonHelper.Instance.GetOrganizationId();
             customFieldsConfiguration.UserId = CommonHelper.Instance.GetUserId();

@@ -130,7 +130,7 @@ namespace BelbeLio
         {
             customFieldsConfiguration = new CustomFieldConfiguration()
             {
-                CategoryId = 6,
+                CategoryId = CustomFieldHelper.CustomFieldCategory.Officials,
                 Enabled = true,
                 IsPublicPage = true,
                 KeyId = CommonHelper.Instance.GetOfficialId(),

@@ -151,7 +151,7 @@ namespace BelbeLio
             Application.Current.Properties["OfficialId"] = 0;
 
             customFieldsConfiguration = new CustomFieldConfiguration();
-            customFieldsConfiguration.CategoryId = 6;
+            customFieldsConfiguration.CategoryId = CustomFieldHelper.CustomFieldCategory.Officials;
             customFieldsConfiguration.Enabled = true;
             customFieldsConfiguration.IsPublicPage = true;
             // KeyId stays 0 until the official exists. It is set to the new official id just
