@@ -185,10 +185,8 @@ namespace BelbeLio
                 PostLocationBlock location = new PostLocationBlock();
 
                 // Set required Block info
-                int officialId = CommonHelper.Instance.GetOfficialId();
-                location.OfficialId = officialId;
-                // The selected Id is converted to an int for the post model.
-                location.LocationId = Convert.ToInt32(SelectedLocation.Id);
+                location.OfficialId = CommonHelper.Instance.GetOfficialId();
+                location.LocationId = SelectedLocation.Id;
                 location.IsBlocked = true;
 
                 // Send the block

@@ -238,7 +238,7 @@ namespace BelbeLio
             EndTime = Block.EndTime.TimeOfDay;
             // Any flag other than exactly "Y", including a different case, is treated as not
             // recurring. A null flag throws.
-            IsRecurring = (Block.RecurringFlag.Equals("Y") ? true : false);
+            IsRecurring = Block.RecurringFlag.Equals("Y");
             if (IsRecurring)
             {
                 // Weekday flags are loaded only for recurring blocks. RecurringDays must then hold

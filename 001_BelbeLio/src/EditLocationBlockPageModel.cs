@@ -128,7 +128,6 @@ namespace BelbeLio
                         if (await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Confirm Location Block Deletion", "Are you sure you want to delete the block for " + Block.LocationDescription + "?", "Delete", "Cancel"))
                         { 
                             IsBusy = true;
-                            int OfficialId = CommonHelper.Instance.GetOfficialId();
 
                             bool result = await ApiHelper.Instance.DeleteLocationBlock(Block.Id);
                             IsBusy = false;

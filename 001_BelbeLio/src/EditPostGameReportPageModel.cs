@@ -371,7 +371,6 @@ namespace BelbeLio
                 Ai = true;
                 int officialId = CommonHelper.Instance.GetOfficialId();
                 int assignmentId = Assignment.Id;
-                int organizationId = CommonHelper.Instance.GetOrganizationId();
 
                 // The scores-per-match count is fetched again rather than cached from
                 // ViewIsAppearing, so validation and conversion use the server's current value.

@@ -480,12 +480,11 @@ namespace BelbeLio
                         switch (buttonType)
                         {
                             case 1:
-                                ApiUnauthorizedException apiUnauthorizedException = (ApiUnauthorizedException)exception;
                                 Dictionary<string, string> stringStringDict = new Dictionary<string, string>
                                 {
                                     { "User", CommonHelper.Instance.GetUserId().ToString() }
                                 };
-                                Crashes.TrackError(apiUnauthorizedException, stringStringDict);
+                                Crashes.TrackError(exception, stringStringDict);
 
                                 await Application.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
 
@@ -493,12 +492,11 @@ namespace BelbeLio
 
                                 break;
                             case 2:
-                                ApiException apiException = (ApiException)exception;
                                 Dictionary<string, string> stringStringDict2 = new Dictionary<string, string>
                                 {
                                     { "User", CommonHelper.Instance.GetUserId().ToString() }
                                 };
-                                Crashes.TrackError(apiException, stringStringDict2);
+                                Crashes.TrackError(exception, stringStringDict2);
 
                                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
                                 break;

@@ -476,7 +476,7 @@ namespace BelbeLio.Helpers
                             // reused and its fields are overwritten below.
                             if (customFieldAndValueObj.CustomFieldValue != null)
                             {
-                                customFieldValue = (CustomFieldValue)customFieldAndValueObj.CustomFieldValue;
+                                customFieldValue = customFieldAndValueObj.CustomFieldValue;
                             }
 
                             customFieldValuePost.ItemValue = customFieldAndValueObj.CustomFieldValue.ItemValue;
