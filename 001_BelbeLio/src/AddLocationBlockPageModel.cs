@@ -99,8 +99,8 @@ namespace BelbeLio
         {
             try
             {
-                // Get the selected locations
-                List<OfficialLocationAvailability> selectedLocations = await ApiHelper.Instance.GetOfficialLocationBlocks();
+                // Get the existing location blocks
+                List<OfficialLocationAvailability> locationBlocks = await ApiHelper.Instance.GetOfficialLocationBlocks();
 
                 // Get the organization's locations
                 List<Location> organizationLocations = await ApiHelper.Instance.GetOfficialOrganizationLocations();
@@ -113,7 +113,7 @@ namespace BelbeLio
                 foreach (Location location in organizationLocations)
                 {
                     bool alreadyBlocked = false;
-                    foreach (OfficialLocationAvailability blocked in selectedLocations)
+                    foreach (OfficialLocationAvailability blocked in locationBlocks)
                     {
                         if (blocked.LocationId == location.Id)
                         {
@@ -182,18 +182,18 @@ namespace BelbeLio
             else
             {
 
-                PostLocationBlock location = new PostLocationBlock();
+                PostLocationBlock block = new PostLocationBlock();
 
                 // Set required Block info
-                location.OfficialId = CommonHelper.Instance.GetOfficialId();
-                location.LocationId = SelectedLocation.Id;
-                location.IsBlocked = true;
+                block.OfficialId = CommonHelper.Instance.GetOfficialId();
+                block.LocationId = SelectedLocation.Id;
+                block.IsBlocked = true;
 
                 // Send the block
                 try
                 {
 
-                    var response = await ApiHelper.Instance.PostOfficialLocationBlock(location);
+                    var response = await ApiHelper.Instance.PostOfficialLocationBlock(block);
 
                     Ai = false;
                     // If the request is successful lets push back on to the stack and refresh the Location Block page

@@ -72,15 +72,15 @@ namespace BelbeLio
                         // The day order is Sunday first through Saturday, index 0 to 6, matching
                         // the order ViewIsAppearing reads RecurringDays back. Changing the order
                         // here without changing it there would shift every selected day by one.
-                        List<bool> bools = new List<bool>();
-                        bools.Add(Sunday);
-                        bools.Add(Monday);
-                        bools.Add(Tuesday);
-                        bools.Add(Wednesday);
-                        bools.Add(Thursday);
-                        bools.Add(Friday);
-                        bools.Add(Saturday);
-                        block.RecurringDays = bools;
+                        List<bool> recurringDays = new List<bool>();
+                        recurringDays.Add(Sunday);
+                        recurringDays.Add(Monday);
+                        recurringDays.Add(Tuesday);
+                        recurringDays.Add(Wednesday);
+                        recurringDays.Add(Thursday);
+                        recurringDays.Add(Friday);
+                        recurringDays.Add(Saturday);
+                        block.RecurringDays = recurringDays;
 
                     }
                     else
@@ -148,13 +148,13 @@ namespace BelbeLio
         /// </summary>
         private List<string> IsFormValid()
         {
-            List<string> returnArray = new List<string>();
+            List<string> errors = new List<string>();
 
             // The check is strict, so a zero-length block such as 10:00 to 10:00 is rejected. A
             // block that would cross midnight, such as 22:00 to 02:00, is rejected too.
             if (StartTime.TotalSeconds >= EndTime.TotalSeconds)
             {
-                returnArray.Add("The Start Time cannot be greater or equal to the End Time.");
+                errors.Add("The Start Time cannot be greater or equal to the End Time.");
             }
 
             if (IsRecurring)
@@ -163,16 +163,16 @@ namespace BelbeLio
                 // calendar days, so the same start and end day fails.
                 if (StartDate.Date >= EndDate.Date)
                 {
-                    returnArray.Add("The Start Date cannot be greater or equal to the End Date.");
+                    errors.Add("The Start Date cannot be greater or equal to the End Date.");
                 }
 
                 if (!Monday && !Tuesday && !Wednesday && !Thursday && !Friday && !Saturday && !Sunday)
                 {
-                    returnArray.Add("At least one Day must be selected if a Recurring time has been selected.");
+                    errors.Add("At least one Day must be selected if a Recurring time has been selected.");
                 }
             }
 
-            return returnArray;
+            return errors;
 
         }
 

@@ -49,20 +49,20 @@ namespace BelbeLio
         /// </summary>
         public CustomFieldConfiguration customFieldsConfiguration;
 
-        private bool isLoading = false;
+        private bool isSaving = false;
         /// <summary>
         /// Busy flag: raised when an update starts and cleared before any alert or navigation on
         /// the validation and save paths.
         /// </summary>
         public bool Ai
         {
-            get { return isLoading; }
+            get { return isSaving; }
             set
             {
-                if (isLoading == value)
+                if (isSaving == value)
                     return;
 
-                isLoading = value;
+                isSaving = value;
                 RaisePropertyChanged("Ai");
             }
         }

@@ -162,20 +162,20 @@ namespace BelbeLio
             try
             {
                 IsRefreshing = true;
-                var postgreports = await ApiHelper.Instance.GetOfficialGameReports();
+                var reports = await ApiHelper.Instance.GetOfficialGameReports();
                 var submittedReports = new List<Assignment>();
                 var pendingReports = new List<Assignment>();
-                foreach (var postgreport in postgreports)
+                foreach (var report in reports)
                 {
                     // A report with neither flag set goes into neither list, so it never appears
                     // on this screen.
-                    if (postgreport.GameReportSubmitted)
+                    if (report.GameReportSubmitted)
                     {
-                        submittedReports.Add(postgreport);
+                        submittedReports.Add(report);
                     }
-                    else if (postgreport.GameReportNotSubmitted)
+                    else if (report.GameReportNotSubmitted)
                     {
-                        pendingReports.Add(postgreport);
+                        pendingReports.Add(report);
                     }
                 }
                 // The lists are published on the main thread because the bound properties raise

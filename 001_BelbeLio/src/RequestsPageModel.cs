@@ -58,53 +58,53 @@ namespace BelbeLio
             }
         }
 
-        private List<Location> _lcs;
+        private List<Location> _locations;
         public List<Location> Locations
         {
-            get => _lcs;
+            get => _locations;
 
             set
             {
-                if (Equals(_lcs, value))
+                if (Equals(_locations, value))
                 {
                     return;
                 }
 
-                _lcs = value;
+                _locations = value;
                 RaisePropertyChanged();
             }
         }
 
-        private List<OfficialRole> _rls;
+        private List<OfficialRole> _roles;
         public List<OfficialRole> Roles
         {
-            get => _rls;
+            get => _roles;
 
             set
             {
-                if (Equals(_rls, value))
+                if (Equals(_roles, value))
                 {
                     return;
                 }
 
-                _rls = value;
+                _roles = value;
                 RaisePropertyChanged();
             }
         }
 
-        private List<LevelOfPlay> _lps;
+        private List<LevelOfPlay> _levelsOfPlay;
         public List<LevelOfPlay> LevelsOfPlay
         {
-            get => _lps;
+            get => _levelsOfPlay;
 
             set
             {
-                if (Equals(_lps, value))
+                if (Equals(_levelsOfPlay, value))
                 {
                     return;
                 }
 
-                _lps = value;
+                _levelsOfPlay = value;
                 RaisePropertyChanged();
             }
         }
@@ -167,8 +167,8 @@ namespace BelbeLio
             {
                 // Tags the tracked error with the user id so the report can be traced to an
                 // account.
-                var ignore = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
-                Crashes.TrackError(ex, ignore);
+                var properties = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
+                Crashes.TrackError(ex, properties);
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, 
                     CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
                 // An expired login signs the user out after the alert, and Ai is left set since
@@ -178,8 +178,8 @@ namespace BelbeLio
             catch (ApiException ex)
             {
                 Ai = false;
-                var ignore = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
-                Crashes.TrackError(ex, ignore);
+                var properties = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
+                Crashes.TrackError(ex, properties);
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
             }
         }
@@ -228,8 +228,8 @@ namespace BelbeLio
             }
             catch (ApiUnauthorizedException ex)
             {
-                var ignore = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
-                Crashes.TrackError(ex, ignore);
+                var properties = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
+                Crashes.TrackError(ex, properties);
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, 
                     CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
                 CommonHelper.Instance.Logout();
@@ -237,8 +237,8 @@ namespace BelbeLio
             catch (ApiException ex)
             {
                 Ai = false;
-                var ignore = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
-                Crashes.TrackError(ex, ignore);
+                var properties = new Dictionary<string, string>{ { "User", CommonHelper.Instance.GetUserId().ToString() } };
+                Crashes.TrackError(ex, properties);
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
             }
         });

@@ -214,11 +214,11 @@ namespace BelbeLio
             }
             catch (ApiUnauthorizedException e1)
             {
-                Dictionary<string, string> stringStringDict = new Dictionary<string, string>
+                Dictionary<string, string> properties = new Dictionary<string, string>
                 {
                     { "User", CommonHelper.Instance.GetUserId().ToString() }
                 };
-                Crashes.TrackError(e1, stringStringDict);
+                Crashes.TrackError(e1, properties);
 
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
 
@@ -226,11 +226,11 @@ namespace BelbeLio
             }
             catch (ApiException e1)
             {
-                Dictionary<string, string> stringStringDict = new Dictionary<string, string>
+                Dictionary<string, string> properties = new Dictionary<string, string>
                 {
                     { "User", CommonHelper.Instance.GetUserId().ToString() }
                 };
-                Crashes.TrackError(e1, stringStringDict);
+                Crashes.TrackError(e1, properties);
 
                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
             }
@@ -394,7 +394,7 @@ namespace BelbeLio
 
                         // 1 means unauthorized and 2 means any other API error. The alerts and
                         // logout run after the try block, keyed on this value.
-                        int buttonType = 0;
+                        int errorType = 0;
                         Exception exception = null;
 
                         try
@@ -467,24 +467,24 @@ namespace BelbeLio
                         catch (ApiUnauthorizedException e)
                         {
                             Busy = false;
-                            buttonType = 1;
+                            errorType = 1;
                             exception = e;
                         }
                         catch (ApiException e)
                         {
                             Busy = false;
-                            buttonType = 2;
+                            errorType = 2;
                             exception = e;
                         }
 
-                        switch (buttonType)
+                        switch (errorType)
                         {
                             case 1:
-                                Dictionary<string, string> stringStringDict = new Dictionary<string, string>
+                                Dictionary<string, string> unauthorizedProperties = new Dictionary<string, string>
                                 {
                                     { "User", CommonHelper.Instance.GetUserId().ToString() }
                                 };
-                                Crashes.TrackError(exception, stringStringDict);
+                                Crashes.TrackError(exception, unauthorizedProperties);
 
                                 await Application.Current.MainPage.DisplayAlert(CommonHelper.UNAUTHORIZED_LOGOUT_HEADER, CommonHelper.UNAUTHORIZED_LOGOUT_MESSAGE, CommonHelper.UNAUTHORIZED_LOGOUT_BUTTON);
 
@@ -492,11 +492,11 @@ namespace BelbeLio
 
                                 break;
                             case 2:
-                                Dictionary<string, string> stringStringDict2 = new Dictionary<string, string>
+                                Dictionary<string, string> errorProperties = new Dictionary<string, string>
                                 {
                                     { "User", CommonHelper.Instance.GetUserId().ToString() }
                                 };
-                                Crashes.TrackError(exception, stringStringDict2);
+                                Crashes.TrackError(exception, errorProperties);
 
                                 await Application.Current.MainPage.DisplayAlert(CommonHelper.SERVICE_ERROR_HEADER, CommonHelper.SERVICE_ERROR_MESSAGE, CommonHelper.SERVICE_ERROR_BUTTON);
                                 break;

@@ -39,11 +39,11 @@ namespace BelbeLio.Helpers
         /// On an unauthorized or API error, this shows an alert and returns an empty list instead
         /// of throwing. Any other exception type reaches the caller.
         /// </summary>
-        public async Task<List<CustomFieldAndValue>> GetCustomFieldsByCategory(int organizationId, int customFieldCategoryId, int customFieldSubCateogryId, int keyId, int subKeyId)
+        public async Task<List<CustomFieldAndValue>> GetCustomFieldsByCategory(int organizationId, int customFieldCategoryId, int customFieldSubCategoryId, int keyId, int subKeyId)
         {
             try
             {
-                var response = await ApiHelper.Instance.GetCustomFieldsByCategory(organizationId, customFieldCategoryId, customFieldSubCateogryId, keyId, subKeyId);
+                var response = await ApiHelper.Instance.GetCustomFieldsByCategory(organizationId, customFieldCategoryId, customFieldSubCategoryId, keyId, subKeyId);
 
                 return response;
             }
